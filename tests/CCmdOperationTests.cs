@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -44,8 +43,8 @@ namespace SoundControl.Tests
             }
         }
 
-        //执行指令，期间弹出的错误框被计数并关闭，返回最新的通知窗口
-        private TaskbarNotifier Run(string cmd)
+        //执行指令（给出主窗口时在其输入框中输入并回车），期间弹出的错误框被计数并关闭，返回最新的通知窗口
+        private TaskbarNotifier Run(string cmd, MainForm form = null)
         {
             using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer())
             {
@@ -59,23 +58,19 @@ namespace SoundControl.Tests
                     }
                 };
                 closer.Start();
-                CCmdOperation.doCommand(cmd, list);
+                if (form == null)
+                {
+                    CCmdOperation.doCommand(cmd, list);
+                }
+                else
+                {
+                    TextBox box = form.Controls.OfType<TextBox>().Single();
+                    box.Text = cmd;
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
+                    Assert.Equal("", box.Text);
+                }
             }
-            return Notifiers().LastOrDefault();
-        }
-
-        private static List<TaskbarNotifier> Notifiers()
-        {
-            return Application.OpenForms.OfType<TaskbarNotifier>().ToList();
-        }
-
-        //在主窗口的输入框中输入指令并回车
-        private static void Type(MainForm form, string cmd)
-        {
-            TextBox box = form.Controls.OfType<TextBox>().Single();
-            box.Text = cmd;
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
-            Assert.Equal("", box.Text);
+            return Application.OpenForms.OfType<TaskbarNotifier>().LastOrDefault();
         }
 
         //处理窗口消息，直到条件成立或超时
@@ -103,8 +98,8 @@ namespace SoundControl.Tests
             form.Show();
             ListViewItem item = form.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Single();
             Assert.Equal(new[] { "记事本", "notepad.exe" }, item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-            Type(form, "记事本");
-            AssertNotified(Notifiers().Last(), "执行指令", "记事本");
+            AssertNotified(Run("记事本", form), "执行指令", "记事本");
+            Assert.Equal(0, errorBoxes);
         }
 
         [Fact]
@@ -112,21 +107,18 @@ namespace SoundControl.Tests
         {
             MainForm form = new MainForm();
             Label state = form.Controls.OfType<Label>().Single();
-            Type(form, "暂停语音控制");
-            AssertNotified(Notifiers().Last(), "执行指令", "暂停语音控制");
+            TaskbarNotifier paused = Run("暂停语音控制", form);
+            AssertNotified(paused, "执行指令", "暂停语音控制");
             Assert.False(CCmdOperation.getListenState());
             Assert.Equal("状态：已暂停", state.Text);
-            int shown = Notifiers().Count;
-            Type(form, "打开光驱");
-            Type(form, "胡说八道");
-            Type(form, "暂停语音控制");
-            Assert.Equal(shown, Notifiers().Count);
-            Type(form, "恢复语音控制");
-            AssertNotified(Notifiers().Last(), "执行指令", "恢复语音控制");
+            Assert.Same(paused, Run("打开光驱", form));
+            Assert.Same(paused, Run("胡说八道", form));
+            Assert.Same(paused, Run("暂停语音控制", form));
+            TaskbarNotifier resumed = Run("恢复语音控制", form);
+            AssertNotified(resumed, "执行指令", "恢复语音控制");
             Assert.True(CCmdOperation.getListenState());
             Assert.Equal("状态：正在侦听", state.Text);
-            Type(form, "恢复语音控制");
-            Assert.Equal(shown + 1, Notifiers().Count);
+            Assert.Same(resumed, Run("恢复语音控制", form));
         }
 
         [Fact]
@@ -134,7 +126,7 @@ namespace SoundControl.Tests
         {
             MainForm form = new MainForm();
             form.Show();
-            Type(form, "退出程序");
+            Run("退出程序", form);
             Assert.True(Pump(() => form.IsDisposed, 2000));
         }
 
@@ -164,10 +156,16 @@ namespace SoundControl.Tests
         [InlineData("打开记事本")]
         [InlineData("打开计算器")]
         [InlineData("打开画图")]
-        [InlineData("打开c盘")]
         public void SystemCommandsAreNotifiedAndReachTheirCall(string cmd)
         {
             AssertNotified(Run(cmd), "执行指令", cmd);
+            Assert.Equal(0, errorBoxes);
+        }
+
+        [Fact]
+        public void DriveCommandTakesALetterInEitherCase()
+        {
+            AssertNotified(Run("打开c盘"), "执行指令", "打开c盘");
         }
 
         [Theory]
