@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -203,13 +202,13 @@ namespace SoundControl.Tests
         [Theory]
         [InlineData("notify_success")]
         [InlineData("notify_fail")]
-        public async Task TipSoundIsPlayedToItsEnd(string name)
+        public void TipSoundIsPlayedToItsEnd(string name)
         {
             string path = Application.StartupPath + "\\tipSounds\\" + name + ".wav";
             Assert.True(File.Exists(path), path);
-            Task playing = Task.Run(() => CPlayWaves.Play(path));
-            Assert.Same(playing, await Task.WhenAny(playing, Task.Delay(5000)));
-            await playing;
+            Thread player = new Thread(() => CPlayWaves.Play(path));
+            player.Start();
+            Assert.True(player.Join(5000));
         }
     }
 }
