@@ -55,6 +55,8 @@ namespace SoundControl
                 tbCommand.Clear();
                 CCmdOperation.doCommand(cmd, lvShortcuts);
                 showListenState();
+                //Mono 下通知窗口会夺走焦点，交还输入框
+                tbCommand.Focus();
             }
         }
 
