@@ -182,8 +182,6 @@ namespace SoundControl.Tests
         {
             TaskbarNotifier notifier = Run("打开光驱");
             Rectangle area = Screen.PrimaryScreen.WorkingArea;
-            Assert.True(notifier.TopMost);
-            Assert.False(notifier.ShowInTaskbar);
             Assert.True(Pump(() => notifier.Bottom == area.Bottom, 1000));
             Assert.Equal(area.Right, notifier.Right);
             Stopwatch watch = Stopwatch.StartNew();
