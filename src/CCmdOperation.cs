@@ -101,7 +101,7 @@ namespace SoundControl
                                 }
                                 catch (Exception er)
                                 {
-                                    MessageBox.Show(er.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    MessageBox.Show(er.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                             }
                         }
@@ -189,7 +189,7 @@ namespace SoundControl
                         }
                         catch (Exception er)
                         {
-                            MessageBox.Show(er.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(er.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                     //默认打开计算器
@@ -208,7 +208,7 @@ namespace SoundControl
                         }
                         catch (Exception er)
                         {
-                            MessageBox.Show(er.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(er.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                     else if (cmd == "打开画图")
@@ -226,7 +226,7 @@ namespace SoundControl
                         }
                         catch (Exception er)
                         {
-                            MessageBox.Show(er.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(er.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                     //最后查找响应的ListView中条目的指令内容
@@ -252,7 +252,7 @@ namespace SoundControl
                                 }
                                 catch (Exception er)
                                 {
-                                    MessageBox.Show(er.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    MessageBox.Show(er.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                             }
                         }
