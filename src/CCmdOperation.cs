@@ -93,11 +93,9 @@ namespace SoundControl
                                 //控制当前线程停止做任何其他事情允许应用程序处理所有未完成的窗口消息，通知渲染才是实时的
                                 Application.DoEvents();
 
-                                string cmdValue = HarddiskLetter + ":\\";
-
                                 try
                                 {
-                                    Process.Start("explorer.exe", cmdValue);
+                                    Process.Start("explorer.exe", HarddiskLetter + ":\\");
                                 }
                                 catch (Exception er)
                                 {
@@ -325,12 +323,10 @@ namespace SoundControl
             TaskbarNotifier taskbarNotifier1 = new TaskbarNotifier();
 
             //设置背景
-            Image bk2 = Resources.bk2;
-            taskbarNotifier1.SetBackgroundBitmap(bk2, Color.FromArgb(255, 0, 255));
+            taskbarNotifier1.SetBackgroundBitmap(Resources.bk2, Color.FromArgb(255, 0, 255));
 
             //设置按钮
-            Image close = Resources.close;
-            taskbarNotifier1.SetCloseBitmap(close, Color.FromArgb(255, 0, 255), new Point(170, 12));
+            taskbarNotifier1.SetCloseBitmap(Resources.close, Color.FromArgb(255, 0, 255), new Point(170, 12));
 
             //设置大小
             taskbarNotifier1.TitleRectangle = new Rectangle(25, 20, 120, 25);
